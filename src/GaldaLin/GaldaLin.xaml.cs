@@ -95,7 +95,7 @@ namespace RenviRa.GaldaLin
             string authToken = AuthToken;
 
             // 1. Join Game
-            var joinResult = await _authService.JoinBingoAsync(playerId, BingoJoinUrl, authToken, sessionId);
+            var joinResult = await _authService.ValidateSessionAsync(BingoJoinUrl, playerId, authToken, sessionId);
 
             // 2. Session credentials
             var authRes = new BingoAuthService.LoginResponse
@@ -114,7 +114,7 @@ namespace RenviRa.GaldaLin
             if (!LoadAssets()) return;
 
             // Background
-            var bg = new BingoBackgroundControl("/FunRed/Images/backgrounds/Bg5.png");
+            var bg = new BingoBackgroundControl("Background");
             Canvas.SetLeft(bg, 0);
             Canvas.SetTop(bg, 0);
             // A ZIndex of -1 keeps the background under the game scene, which sits at 1, whatever
@@ -126,7 +126,7 @@ namespace RenviRa.GaldaLin
             _gameScene = new BingoGameScene(_viewModel);
             // The scene's own exit request uses the same close path as Escape, so OnClosing
             // cleanup always runs.
-            _gameScene.ExitRequested += () => ExitGame();
+            _gameScene.OnOk += () => ExitGame();
             Canvas.SetLeft(_gameScene, 0);
             Canvas.SetTop(_gameScene, 0);
             Panel.SetZIndex(_gameScene, 1);
