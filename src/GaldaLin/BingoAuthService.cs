@@ -21,6 +21,13 @@ namespace RenviRa.GaldaLin
         private readonly string _apiKey;
         private static readonly EncryptionHelper Crypto;
 
+        public BingoAuthService(string apiKey, string versionNumber, string clientType)
+        {
+            _apiKey = apiKey;
+            _versionNumber = versionNumber;
+            _clientType = clientType;
+        }
+
         public class EncryptedRequest
         {
             public string Data { get; set; }
@@ -64,6 +71,10 @@ namespace RenviRa.GaldaLin
             public string CurrencyMinorUnitName { get; set; }
             public string CurrencyMajorUnitName { get; set; }
             public int TotalDecimals { get; set; }
+            /// <summary>
+            /// The hub's access token.
+            /// </summary>
+            public string Token { get; set; }
         }
 
         public class BingoLoginResponse

@@ -28,8 +28,7 @@ namespace RenviRa.GaldaLin
         public BingoGameState State { get; private set; }
 
         /// <summary>
-        /// Never assigned in this class, so it stays null until a setter elsewhere in the type
-        /// runs, despite the non-nullable declaration.
+        /// Null until the first round starts, despite the non-nullable declaration.
         /// </summary>
         public string RoundId { get; private set; }
 
@@ -43,5 +42,51 @@ namespace RenviRa.GaldaLin
         public int TotalMs { get; private set; }
 
         public BingoConnectionState ConnectionState { get; private set; }
+
+        /// <summary>
+        /// Betting is open only in the betting state while time is left.
+        /// </summary>
+        public bool CanBet => State == BingoGameState.Betting && MsLeft > 0;
+
+        public void SetConnectionState(BingoConnectionState state) => ConnectionState = state;
+
+        public void StartRound(string roundId, int secondsLeft)
+        {
+            State = BingoGameState.Betting;
+            RoundId = roundId;
+            TotalMs = MsLeft = secondsLeft * 1000;
+        }
+
+        /// <summary>
+        /// Applies a countdown tick of the current round; a tick of another (older) round is
+        /// ignored and false returned.
+        /// </summary>
+        public bool ApplyTick(string roundId, int secondsLeft)
+        {
+            if (roundId != RoundId) return false;
+            MsLeft = secondsLeft * 1000;
+            return true;
+        }
+
+        public void EndRound(int roundNumber)
+        {
+            State = BingoGameState.Result;
+            RoundNumber = roundNumber;
+            MsLeft = 0;
+        }
+
+        public void Reset()
+        {
+            State = BingoGameState.Idle;
+            RoundId = null!;
+            RoundNumber = 0;
+            MsLeft = 0;
+            TotalMs = 0;
+            ConnectionState = BingoConnectionState.Disconnected;
+        }
     }
+
+    public enum BingoGameState { Idle, Betting, Result }
+
+    public enum BingoConnectionState { Disconnected, Connecting, Connected, Reconnecting, Failed }
 }

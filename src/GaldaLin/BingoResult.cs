@@ -4,9 +4,10 @@ using System.Collections.Generic;
 namespace RenviRa.GaldaLin
 {
 	/// <summary>
-	/// Read-only view of one ticket's bingo outcome; nothing in this class assigns the fields, so
-	/// every property stays at its default (null lists, zero amounts, false) unless set elsewhere.
+	/// Read-only view of one ticket's bingo outcome; Newtonsoft fills the private fields from the
+	/// JSON by their field names.
 	/// </summary>
+	[Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
 	public  class BingoResult
 	{
 		/// <summary>

@@ -5,6 +5,7 @@ namespace RenviRa.GaldaLin
 	/// <summary>
 	/// Result for one card of a ticket.
 	/// </summary>
+	[Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
 	public  class ChartResult
 	{
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]

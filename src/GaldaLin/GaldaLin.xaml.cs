@@ -95,7 +95,17 @@ namespace RenviRa.GaldaLin
             string authToken = AuthToken;
 
             // 1. Join Game
-            var joinResult = await _authService.ValidateSessionAsync(BingoJoinUrl, playerId, authToken, sessionId);
+            // A refused or failed join is logged and handed on as no reply, which the view model
+            // shows as ConnectFailed.
+            BingoAuthService.BingoLoginResponse joinResult = null;
+            try
+            {
+                joinResult = await _authService.ValidateSessionAsync(BingoJoinUrl, playerId, authToken, sessionId);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("[GaldaLin] Join failed: " + ex.Message);
+            }
 
             // 2. Session credentials
             var authRes = new BingoAuthService.LoginResponse
@@ -143,6 +153,18 @@ namespace RenviRa.GaldaLin
             ok &= TryLoadAsset("Balls", () => AssetManager.LoadAtlas("Balls", AssetRoot + "/Atlases/balls.png", AssetRoot + "/Atlases/balls.json"));
             ok &= TryLoadAsset("Cards", () => AssetManager.LoadAtlas("Cards", AssetRoot + "/Atlases/cards.png", AssetRoot + "/Atlases/cards.json"));
             ok &= TryLoadAsset("Buttons", () => AssetManager.LoadAtlas("Buttons", AssetRoot + "/Atlases/buttons.png", AssetRoot + "/Atlases/buttons.json"));
+            // Every atlas key a control asks for; the tile states share one sheet.
+            ok &= TryLoadAsset("m_char/normal", () => AssetManager.LoadAtlas("m_char/normal", AssetRoot + "/Atlases/m_char.png", AssetRoot + "/Atlases/m_char.json"));
+            ok &= TryLoadAsset("m_char/marked", () => AssetManager.LoadAtlas("m_char/marked", AssetRoot + "/Atlases/m_char.png", AssetRoot + "/Atlases/m_char.json"));
+            ok &= TryLoadAsset("m_char/win", () => AssetManager.LoadAtlas("m_char/win", AssetRoot + "/Atlases/m_char.png", AssetRoot + "/Atlases/m_char.json"));
+            ok &= TryLoadAsset("BingoReelsContainerControl", () => AssetManager.LoadAtlas("BingoReelsContainerControl", AssetRoot + "/Atlases/reels.png", AssetRoot + "/Atlases/reels.json"));
+            ok &= TryLoadAsset("galdalin/chip", () => AssetManager.LoadAtlas("galdalin/chip", AssetRoot + "/Atlases/chips.png", AssetRoot + "/Atlases/chips.json"));
+            ok &= TryLoadAsset("galdalin/chip/glow", () => AssetManager.LoadAtlas("galdalin/chip/glow", AssetRoot + "/Atlases/chip_glow.png", AssetRoot + "/Atlases/chip_glow.json"));
+            ok &= TryLoadAsset("ingame_button_bg", () => AssetManager.LoadAtlas("ingame_button_bg", AssetRoot + "/Atlases/button_bg.png", AssetRoot + "/Atlases/button_bg.json"));
+            ok &= TryLoadAsset("ingame_last_result_board", () => AssetManager.LoadAtlas("ingame_last_result_board", AssetRoot + "/Atlases/last_result_board.png", AssetRoot + "/Atlases/last_result_board.json"));
+            ok &= TryLoadAsset("bingo_sprites", () => AssetManager.LoadAtlas(Managers.GameModel.SCENE_DIR + "bingo_sprites.png", AssetRoot + "/Atlases/bingo_sprites.png", AssetRoot + "/Atlases/bingo_sprites.json"));
+            ok &= TryLoadAsset("BingoHeader", () => AssetManager.LoadAtlas(AssetManager.DefaultSkin.BingoHeader, AssetRoot + "/Atlases/bingo_header.png", AssetRoot + "/Atlases/bingo_header.json"));
+            ok &= TryLoadAsset("BingoGrid", () => AssetManager.LoadAtlas(AssetManager.SlotsImages.BingoGrid, AssetRoot + "/Atlases/bingo_grid.png", AssetRoot + "/Atlases/bingo_grid.json"));
             ok &= TryLoadAsset("MainFont", () => AssetManager.LoadFont("MainFont", AssetRoot + "/Fonts/main.ttf"));
             ok &= TryLoadAsset("NumberFont", () => AssetManager.LoadFont("NumberFont", AssetRoot + "/Fonts/numbers.ttf"));
             ok &= TryLoadAsset("Sounds", () => SoundManager.Initialize(AssetRoot + "/Sounds"));

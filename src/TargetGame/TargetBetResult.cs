@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 namespace RenviRa.TargetGame {
     //遊戲回傳結果
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public class TargetBetResult
     {
         /// <summary>
@@ -33,6 +34,7 @@ namespace RenviRa.TargetGame {
         }
     }
     //遊戲狀態
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public class TargetPlayerGameState
     {
         public decimal GameId
@@ -65,6 +67,7 @@ namespace RenviRa.TargetGame {
         }
     }
     //下注回應
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public class TargetBetAccepted
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -83,6 +86,7 @@ namespace RenviRa.TargetGame {
         }
     }
     //下注
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public class TargetBetEntry
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]

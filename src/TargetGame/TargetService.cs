@@ -256,7 +256,7 @@ namespace RenviRa.TargetGame
                     var accepted = JsonConvert.DeserializeObject<TargetBetAccepted>(payload.ToString());
                     if (accepted == null)
                         return;
-                    Console.WriteLine(string.Format("BetAccepted: {0}, balance {1}", accepted.Message, accepted.NewBalance));
+                    Console.WriteLine(string.Format("BetAccepted: {0}, balance {1}", accepted.GetMessage, accepted.GetLiveBalance));
                     RaiseOnUiThread(() => OnBetAccepted?.Invoke(accepted));
                 }
                 catch (Exception ex)

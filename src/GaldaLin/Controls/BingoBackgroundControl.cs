@@ -11,6 +11,15 @@ namespace RenviRa.GaldaLin.Controls
     /// </summary>
     public class BingoBackgroundControl : Image
     {
+        public BingoBackgroundControl(string fileName)
+        {
+            var image = LoadBackgroundImage(fileName);
+            SetBackgroundImage(this, image);
+            SetStretchMode(this, Stretch.Fill);
+            // The image's own size in device-independent units.
+            SetSize(this, image.Width, image.Height);
+        }
+
         /// <summary>
         /// Loading goes through AssetManager.GetImage, so the file name must match a name the asset
         /// manager knows.

@@ -20,7 +20,7 @@ namespace RenviRa.GaldaLin.Controls
         private const double HeaderHeight = 30;
 
         private readonly BingoTileControl[,] tiles;
-        private readonly string backgroundFrame;
+        private readonly string backgroundFrame = "grid_frame";
         private Canvas tileContainer;
         private TextBlock gridText;
         private TextBlock betLabel;
@@ -70,6 +70,14 @@ namespace RenviRa.GaldaLin.Controls
                     tiles[row, column] = tile;
                 }
             }
+        }
+
+        /// <summary>
+        /// Shows the tile at cell row * columns + column in a tile state ("normal", "marked", "win").
+        /// </summary>
+        public void SetTileState(int cell, string state)
+        {
+            tiles[cell / tiles.GetLength(1), cell % tiles.GetLength(1)].SetState(state);
         }
 
         public void ResetWin()

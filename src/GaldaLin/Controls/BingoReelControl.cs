@@ -21,6 +21,7 @@ namespace RenviRa.GaldaLin.Controls
         /// </summary>
         private const int StopSymbolIndex = 2;
 
+        private readonly string atlasKey;
         private readonly Dictionary<int, string> symbols;
         private readonly List<int> symbolKeys;
         private readonly string blurFrame;
@@ -40,8 +41,9 @@ namespace RenviRa.GaldaLin.Controls
 
         public event Action ReelStopped;
 
-        public BingoReelControl(Dictionary<int, string> symbols, string blurFrame)
+        public BingoReelControl(string atlasKey, Dictionary<int, string> symbols, string blurFrame)
         {
+            this.atlasKey = atlasKey;
             this.symbols = symbols;
             // Key order is fixed here, and every index on the strip refers to this list.
             symbolKeys = new List<int>(symbols.Keys);
@@ -52,6 +54,85 @@ namespace RenviRa.GaldaLin.Controls
             Height = ReelHeight;
             BuildSymbols(blurFrame);
             InitializeStrip();
+        }
+
+        /// <summary>
+        /// One symbol per slot; the strip moves by whole slots, so no slot is ever half shown. The
+        /// blur frame is shown by ApplySymbolState while the reel spins.
+        /// </summary>
+        private void BuildSymbols(string blurFrame)
+        {
+            for (int slot = 0; slot < ReelHeight / SymbolHeight; slot++)
+            {
+                var symbol = new ReelSymbolControl(atlasKey) { Width = SymbolWidth, Height = SymbolHeight };
+                reelSymbols.Add(symbol);
+                Children.Add(symbol);
+            }
+        }
+
+        private void ApplySymbolState(ReelSymbolControl symbol)
+        {
+            // Blurred from the start of a spin until the strip nears its stop.
+            symbol.SetBlur(spinning && !blurExitReached ? blurFrame : null);
+        }
+
+        /// <summary>
+        /// Shows the number in the stop slot at once, without spinning.
+        /// </summary>
+        public void ShowSymbol(int number)
+        {
+            stripIndex = symbolKeys.IndexOf(number);
+            LayoutStrip();
+        }
+
+        /// <summary>
+        /// Spins at least two turns and lands the target number in the stop slot after durationMs;
+        /// the task completes when the reel has landed. Tick moves the strip.
+        /// </summary>
+        public Task SpinToAsync(int targetNumber, double durationMs)
+        {
+            int count = symbolKeys.Count;
+            targetKey = targetNumber;
+            targetIndex = symbolKeys.IndexOf(targetKey);
+            spinDuration = durationMs;
+            // The strip moves towards earlier keys, so the distance counts down to the target.
+            totalDistance = 2 * count + ((stripIndex - targetIndex) % count + count) % count;
+            travelledDistance = 0;
+            // The last three slots pass unblurred, so the player sees the numbers settle.
+            blurExitDistance = totalDistance - 3;
+            blurExitReached = false;
+            landed = false;
+            spinning = true;
+            spinCompletion = new TaskCompletionSource<bool>();
+            clock.Restart();
+            ApplyAllSymbolStates();
+            return spinCompletion.Task;
+        }
+
+        /// <summary>
+        /// Called every 80 ms by the container. The clock decides how far the strip has moved, so
+        /// the reel lands on time however the ticks fall.
+        /// </summary>
+        public void Tick()
+        {
+            if (!spinning) return;
+
+            double progress = Math.Min(1.0, clock.ElapsedMilliseconds / spinDuration);
+            int steps = (int)(totalDistance * progress - travelledDistance);
+            travelledDistance += steps;
+            stripIndex = GetIndex(-steps);
+            blurExitReached = travelledDistance >= blurExitDistance;
+            landed = progress >= 1.0;
+            if (landed)
+            {
+                stripIndex = targetIndex;
+                spinning = false;
+                clock.Stop();
+            }
+            LayoutStrip();
+            if (!landed) return;
+            ReelStopped?.Invoke();
+            spinCompletion.TrySetResult(true);
         }
 
         private void InitializeStrip()

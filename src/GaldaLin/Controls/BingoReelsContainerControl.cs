@@ -86,8 +86,8 @@ namespace RenviRa.GaldaLin.Controls
         {
             for (int reelIndex = 0; reelIndex < 5; reelIndex++)
             {
-                // The loop variable is copied so each Landed handler reports its own reel index
-                // rather than the final loop value.
+                // The loop variable is copied so each ReelStopped handler reports its own reel
+                // index rather than the final loop value.
                 int index = reelIndex;
                 var symbols = BingoReelConfig.GetReelSymbols(reelIndex);
                 string currentKey = BingoReelConfig.GetRandomBlurFrame(reelIndex);
@@ -97,9 +97,9 @@ namespace RenviRa.GaldaLin.Controls
                 Canvas.SetTop(reel, 0);
                 Panel.SetZIndex(reel, 0);
                 reelLayer.Children.Add(reel);
-                // ReelStopped fires on Landed, separately from the per-call onReelStopped
-                // callback, so listeners may hear each stop twice.
-                reel.Landed += () => ReelStopped?.Invoke(index);
+                // The container's ReelStopped fires on the reel's ReelStopped, separately from the
+                // per-call onReelStopped callback, so listeners may hear each stop twice.
+                reel.ReelStopped += () => ReelStopped?.Invoke(index);
                 reels.Add(reel);
             }
         }
@@ -136,6 +136,26 @@ namespace RenviRa.GaldaLin.Controls
             };
             spinTimer.Tick += OnSpinTick;
             spinTimer.Start();
+        }
+
+        private void StopSpinTimer()
+        {
+            if (spinTimer == null) return;
+
+            spinTimer.Stop();
+            spinTimer.Tick -= OnSpinTick;
+            spinTimer = null;
+        }
+
+        /// <summary>
+        /// Shows each reel's number at once, reel i taking numbers[i].
+        /// </summary>
+        public void ShowNumbers(int[] numbers)
+        {
+            for (int i = 0; i < Math.Min(numbers.Length, reels.Count); i++)
+            {
+                reels[i].ShowSymbol(numbers[i]);
+            }
         }
 
         private void OnSpinTick(object sender, EventArgs e)

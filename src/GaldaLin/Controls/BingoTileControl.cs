@@ -8,12 +8,21 @@ namespace RenviRa.GaldaLin.Controls
 {
     public class BingoTileControl : Grid
     {
+        public const double TileSize = 70;
+
         private SpriteAnimationControl sprite;
         private string currentState;
-        public BingoTileControl()
+        private readonly int number;
+        private TextBlock numberText;
+        public BingoTileControl(int number)
         {
+            this.number = number;
             InitializeComponent();
+            SetState("normal");
         }
+
+        public static void SetLeft(UIElement element, double value) => Canvas.SetLeft(element, value);
+        public static void SetTop(UIElement element, double value) => Canvas.SetTop(element, value);
 
         private void InitializeComponent()
         {
@@ -35,9 +44,9 @@ namespace RenviRa.GaldaLin.Controls
                 // Start the nod right away …
                 sprite.SetFrame("m_char/nod_0");
 
-                // … and when it finishes, fall back to idle
+                // … and when it reaches its last frame, fall back to idle
                 sprite.Play(new List<string> { "nod_1", "nod_2", "nod_3", "nod_4" }, fps: 8,
-                            loop: false, onCompleted: _ => SetState("normal"));
+                            loop: false, onFrameChanged: frame => { if (frame == "nod_4" && currentState == "normal") SetState("normal"); });
             };
 
             AddOptionsViewer();
@@ -60,8 +69,10 @@ namespace RenviRa.GaldaLin.Controls
             }
             else
             {
-                // On a state change the sprite is rebuilt and Children cleared, which also removes
-                // the text block added by AddOptionsViewer.
+                // On a state change the sprite is rebuilt and Children cleared, so the number's text
+                // block from AddOptionsViewer is added back on top. The old sprite's loop is stopped
+                // first, or its timer would keep running unseen.
+                sprite?.Stop();
                 sprite = new SpriteAnimationControl($"m_char/{state}")
                 {
 
@@ -72,6 +83,7 @@ namespace RenviRa.GaldaLin.Controls
                 }, fps: 8, loop: true);
                 Children.Clear();
                 Children.Add(sprite);
+                Children.Add(numberText);
             }
             // Recorded last, so the comparisons above still see the previous state.
             currentState = state;
@@ -81,10 +93,14 @@ namespace RenviRa.GaldaLin.Controls
         {
             var textBlock = new TextBlock
             {
+                Text = number.ToString(),
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
                 Foreground = Brushes.Black,
                 FontSize = 14
             };
             Children.Add(textBlock);
+            numberText = textBlock;
         }
     }
 }

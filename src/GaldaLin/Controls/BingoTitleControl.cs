@@ -3,6 +3,10 @@ namespace RenviRa.GaldaLin.Controls
 {
 	public class BingoTitleControl : SpriteAnimationControl
 	{
+		public BingoTitleControl(string atlasKey) : base(atlasKey)
+		{
+		}
+
 		public void SetWidth(double width)
 		{
 			Width = width;

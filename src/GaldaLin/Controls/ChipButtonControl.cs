@@ -9,6 +9,21 @@ namespace RenviRa.GaldaLin.Controls
 
         private readonly int    value;
 
+        public ChipButtonControl(int value) : base("galdalin/chip", "chip_" + value, "chip_" + value + "_pressed")
+        {
+            this.value = value;
+            // 120 square, so the chips placed 123 apart in the selector do not overlap.
+            Width = 120;
+            Height = 120;
+            InitializeControl("chip_" + value, "", "_hover", "_pressed", "_selected");
+        }
+
+        public int Value => value;
+
+        public void SetSelected(bool selected) => OnStateChanged(selected ? "selected" : "idle");
+
+        public void SetEnabled(bool enabled) => IsEnabled = enabled;
+
         /// <summary>
         /// The overlay is added after the base setup so it joins the children the base creates.
         /// </summary>
@@ -21,6 +36,7 @@ namespace RenviRa.GaldaLin.Controls
         {
             
             selectionOverlay = new SpriteAnimationControl($"galdalin/chip/glow");
+            selectionOverlay.SetFrame("glow");
             selectionOverlay.Width = 200;
             selectionOverlay.Height = 200;
             // Starts hidden; only opacity toggles, so the overlay stays in the tree.

@@ -1,4 +1,5 @@
 using RenviRa.GaldaLin.Controls;
+using RenviRa.GaldaLin.Managers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
@@ -12,6 +13,16 @@ namespace RenviRa.GaldaLin.Controls
     public class GameControlBase : Grid
     {
         static GameControlBase()
+        {
+        }
+
+        public GameControlBase(GameScene gameScene)
+        {
+            // The scene calls OnWindowsInit on every control it knows once the window is up.
+            gameScene.Register(this);
+        }
+
+        public virtual void OnWindowsInit()
         {
         }
     }

@@ -25,6 +25,17 @@ namespace RenviRa.GaldaLin.Controls
             this.BuildTexts();
         }
 
+        /// <summary>
+        /// Shows one row per result, newest first: the round number and its total win.
+        /// </summary>
+        public void SetResults(IList<int[]> results)
+        {
+            for (int i = 0; i < resultTexts.Count; i++)
+            {
+                resultTexts[i].Text = i < results.Count ? results[i][0] + "   " + results[i][1] : string.Empty;
+            }
+        }
+
         private void BuildBackground()
         {
             var background = new SpriteAnimationControl("ingame_last_result_board");

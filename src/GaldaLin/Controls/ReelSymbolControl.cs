@@ -13,6 +13,19 @@ namespace RenviRa.GaldaLin.Controls
 
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		private string iconCode;
+
+		public ReelSymbolControl(string atlasKey) : base(atlasKey)
+		{
+		}
+
+		/// <summary>
+		/// Shows the symbol's code; index is its position in the reel's key list.
+		/// </summary>
+		public void SetSymbol(string code, int index)
+		{
+			Index = index;
+			IconCode = code;
+		}
 		public int Index
 		{
 			set

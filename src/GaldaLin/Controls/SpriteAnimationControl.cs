@@ -28,6 +28,12 @@ namespace RenviRa.GaldaLin.Controls
             Stretch = Stretch.Uniform;
         }
 
+        /// <summary>
+        /// Canvas placement, for the callers that place sprites and other parts through this class.
+        /// </summary>
+        public static void SetLeft(UIElement element, double value) => Canvas.SetLeft(element, value);
+        public static void SetTop(UIElement element, double value) => Canvas.SetTop(element, value);
+
         public void SetFrame(string frameName)
         {
             if (atlas == null || atlas.Frames == null)
@@ -39,13 +45,13 @@ namespace RenviRa.GaldaLin.Controls
                 return;
 
             CroppedBitmap cropped;
-            if (!atlas.CroppedFrames.TryGetValue(frameName, out cropped))
+            if (!atlas.CroppedCache.TryGetValue(frameName, out cropped))
             {
                 cropped = new CroppedBitmap(atlas.Image, rect);
                 // Frozen bitmaps are read-only and can be shared, so one cropped frame in the
                 // atlas cache serves every control using that sheet.
                 cropped.Freeze();
-                atlas.CroppedFrames[frameName] = cropped;
+                atlas.CroppedCache[frameName] = cropped;
             }
 
             Source = cropped;

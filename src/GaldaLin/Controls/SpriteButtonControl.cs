@@ -77,8 +77,8 @@ namespace RenviRa.GaldaLin.Controls
         /// </summary>
         public double OffsetX
         {
-            get => Offset.X;
-            set => Offset.X = value;
+            get => GetTextTransform().X;
+            set => GetTextTransform().X = value;
         }
 
         /// <summary>
@@ -86,8 +86,8 @@ namespace RenviRa.GaldaLin.Controls
         /// </summary>
         public double OffsetY
         {
-            get => Offset.Y;
-            set => Offset.Y = value;
+            get => GetTextTransform().Y;
+            set => GetTextTransform().Y = value;
         }
 
         /// <summary>
@@ -146,6 +146,23 @@ namespace RenviRa.GaldaLin.Controls
         }
 
         /// <summary>
+        /// Shows the idle and pressed frames named baseDir + sub; hover and selected have no sprite
+        /// here, derived buttons add their own.
+        /// </summary>
+        protected virtual void InitializeControl(string baseDir, string idleSub, string hoverSub, string pressedSub, string selectedSub = "")
+        {
+            normalSprite.SetFrame(baseDir + idleSub);
+            pressedSprite?.SetFrame(baseDir + pressedSub);
+        }
+
+        /// <summary>
+        /// Called with the new state name when a derived button's state changes.
+        /// </summary>
+        protected virtual void OnStateChanged(string state)
+        {
+        }
+
+        /// <summary>
         /// 处理脉冲变化
         /// </summary>
         /// <param name="pulse">脉冲状态</param>
@@ -161,9 +178,9 @@ namespace RenviRa.GaldaLin.Controls
 
             if (pulse)
             {
-                // Alternates normal and glow frames with an interval of 500, looping until the
-                // pulse turns off.
-                normalSprite.Play(new List<string> { normalFrameName, glowFrameName }, 500, true, null);
+                // Alternates normal and glow frames with an interval of 500 ms (2 fps; Play takes
+                // frames per second), looping until the pulse turns off.
+                normalSprite.Play(new List<string> { normalFrameName, glowFrameName }, 2, true, null);
             }
             else
             {

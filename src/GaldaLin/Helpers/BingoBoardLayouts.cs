@@ -47,5 +47,27 @@ HelperAccessors = new Delegate[]
 (Action<Array, RuntimeFieldHandle>)InitializeArray,
 };
 }
+/// <summary>
+/// Fixed cards, the same on every run: column c of each card holds five distinct numbers from
+/// 15c+1 to 15c+15. Row r of card k takes step 2^k, which is coprime to 15, so no column repeats.
+/// </summary>
+public const int Count = 4;
+private static int[,] CreateLayouts()
+{
+int[,] layouts = (int[,])CreateGrid(Count, Rows * Columns);
+for (int card = 0; card < Count; card++)
+for (int row = 0; row < Rows; row++)
+for (int column = 0; column < Columns; column++)
+layouts[card, row * Columns + column] = 15 * column + 1 + (row * (1 << card) + 4 * card + 3 * column) % 15;
+return layouts;
+}
+/// <summary>
+/// Reached only through RunHelpers; builds the accessor tables.
+/// </summary>
+private static void InheritOnlyFormatter()
+{
+InitLayoutAccessors();
+InitHelperAccessors();
+}
 }
 }

@@ -132,5 +132,68 @@ EntryAccessors = new Delegate[]
 (Func<Random>)NewRandom,
 };
 }
+/// <summary>
+/// Column letters; reel i shows column i, numbers 15i+1 to 15i+15. The O column is the last reel.
+/// </summary>
+private const string ColumnLetters = "BINGO";
+/// <summary>
+/// Reels 0 to 3 are number reels and reel 4 is the last reel, each mapping number to symbol code.
+/// </summary>
+private static Dictionary<int, string>[] CreateNumberReels()
+{
+var reels = new Dictionary<int, string>[ColumnLetters.Length];
+for (int i = 0; i < reels.Length - 1; i++)
+reels[i] = CreateNumberReel(ColumnLetters[i].ToString());
+reels[reels.Length - 1] = CreateLastReel();
+return reels;
+}
+/// <summary>
+/// The column's codes are the letter and the number, for example "B_7".
+/// </summary>
+private static Dictionary<int, string> CreateNumberReel(string letter)
+{
+var reel = NewReel();
+int first = ColumnLetters.IndexOf(letter) * 15 + 1;
+for (int number = first; number < first + 15; number++)
+AddEntry(reel, number, FormatValue(letter + "_{0}", number));
+return reel;
+}
+private static Dictionary<int, string> CreateLastReel()
+{
+var reel = NewLastReel();
+for (int number = 61; number <= 75; number++)
+AddLastReelEntry(reel, number, FormatValue("O_{0}", number));
+return reel;
+}
+/// <summary>
+/// Strips of blurred adjacent symbols shown while a reel spins; the number reels share theirs.
+/// </summary>
+private static string[] CreateAdjacentNumberReelBlurs() => new[] { "blur_1", "blur_2", "blur_3" };
+private static string[] CreateAdjacentLastReelBlurs() => new[] { "O_blur_1", "O_blur_2", "O_blur_3" };
+/// <summary>
+/// Throws for an index outside the reels; the copy leaves the shared maps untouched.
+/// </summary>
+public static Dictionary<int, string> GetReelSymbols(int reelIndex)
+{
+Dictionary<int, string>[] reels = GetAllReelMaps();
+if (reelIndex < 0 || reelIndex >= reels.Length)
+throw CreateOutOfRange(nameof(reelIndex));
+return CopyReel(reels[reelIndex]);
+}
+public static string GetRandomBlurFrame(int reelIndex)
+{
+string[] blurs = reelIndex == ReelMaps.Length - 1 ? LastReelBlurs : NumberReelBlurs;
+return blurs[NextValue(Rng, blurs.Length)];
+}
+/// <summary>
+/// Puts "_glow" before the last underscore, so "B_7" becomes "B_glow_7". A code without an
+/// underscore throws in Substring.
+/// </summary>
+public static string GetGlowFrame(string code)
+{
+if (IsNullOrEmpty(code)) return code;
+int split = LastIndexOf(code, '_');
+return Concat(Substring(code, 0, split), "_glow", SubstringFrom(code, split));
+}
 }
 }

@@ -12,7 +12,10 @@ namespace RenviRa.GaldaLin.Helpers
         private const int TargetSampleRate = 44100;
         private const int TargetChannels = 2;
 
-        private static readonly bool Enabled;
+        /// <summary>
+        /// Output needs WaveOut, which opens only on Windows; elsewhere clips still load.
+        /// </summary>
+        private static readonly bool Enabled = OperatingSystem.IsWindows();
         private static readonly Dictionary<string, Clip> Clips = new Dictionary<string, Clip>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, DateTime> LastPlay = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
 
@@ -98,6 +101,26 @@ namespace RenviRa.GaldaLin.Helpers
             outputDevice = new WaveOutEvent();
             outputDevice.Init(mixer);
             outputDevice.Play();
+        }
+
+        /// <summary>
+        /// Reads clips from the given folder, then starts output. A missing folder throws, so the
+        /// caller can report it.
+        /// </summary>
+        public static void Initialize(string folder)
+        {
+            if (!Directory.Exists(folder)) throw new DirectoryNotFoundException(folder);
+
+            soundFolder = Path.TrimEndingDirectorySeparator(folder) + Path.DirectorySeparatorChar;
+            Initialize();
+        }
+
+        public static void Shutdown()
+        {
+            Stop();
+            outputDevice?.Dispose();
+            outputDevice = null;
+            mixer = null;
         }
 
         public static bool Load(string id, double initialVolume, bool loads, bool exclusive)

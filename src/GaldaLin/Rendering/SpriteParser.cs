@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using Newtonsoft.Json.Linq;
 using RenviRa.GaldaLin.Models;
@@ -114,6 +115,37 @@ namespace RenviRa.GaldaLin.Rendering
             }
 
             return regions;
+        }
+
+        /// <summary>
+        /// Frame name → rectangle in the atlas image.
+        /// </summary>
+        public static Dictionary<string, System.Windows.Int32Rect> LoadFrameDictionary(string jsonPath)
+        {
+            return ParseSpriteAtlas(jsonPath).ToDictionary(region => region.Key, region => region.Value.Rect);
+        }
+
+        /// <summary>
+        /// Frames named &lt;animation&gt;_&lt;n&gt; form one animation, in file order; names without
+        /// an underscore belong to none.
+        /// </summary>
+        public static Dictionary<string, List<string>> LoadAnimations(string jsonPath)
+        {
+            var animations = new Dictionary<string, List<string>>();
+            foreach (string name in ParseSpriteAtlas(jsonPath).Keys)
+            {
+                int cut = name.LastIndexOf('_');
+                if (cut <= 0) continue;
+
+                string animation = name.Substring(0, cut);
+                if (!animations.TryGetValue(animation, out var frames))
+                {
+                    frames = new List<string>();
+                    animations[animation] = frames;
+                }
+                frames.Add(name);
+            }
+            return animations;
         }
 
         /// <summary>

@@ -31,6 +31,106 @@ namespace RenviRa.GaldaLin.Resources
         private static nint[] FontGetTable;
         private static nint[] AtlasGetTable;
         private static nint[] InitializerTable;
+        /// <summary>
+        /// Atlas image paths as the atlas files name them, keyed by file name.
+        /// </summary>
+        private static readonly Dictionary<string, string> AtlasImagePaths = [];
+
+        /// <summary>
+        /// The skin the bingo screen draws with: a font size multiplier and the font's key.
+        /// </summary>
+        public sealed record Skin(double FontMultiplier, string FontKey)
+        {
+            /// <summary>
+            /// Atlas key of the card header.
+            /// </summary>
+            public string BingoHeader => "galdalin/bingo_header";
+        }
+
+        public static readonly Skin DefaultSkin = new(4, "MainFont");
+
+        public static class SlotsImages
+        {
+            /// <summary>
+            /// Atlas key of the card frame.
+            /// </summary>
+            public const string BingoGrid = "galdalin/bingo_grid";
+        }
+
+        /// <summary>
+        /// A key already loaded is kept; the load table tests the key before loading.
+        /// </summary>
+        public static void LoadImage(string key, string path)
+        {
+            var images = ImagesForLoad();
+            if (ContainsImageForLoad(images, key)) return;
+            StoreImage(images, key, LoadImageBitmap(path));
+        }
+
+        /// <summary>
+        /// Reads the whole file at EndInit (OnLoad), so the file is not held open, and freezes the
+        /// result. A missing file throws.
+        /// </summary>
+        public static BitmapImage LoadFrozenBitmap(string path)
+        {
+            var bitmap = CreateBitmapImage();
+            BeginBitmapInit(bitmap);
+            SetBitmapCacheOption(bitmap, BitmapCacheOption.OnLoad);
+            SetBitmapUriSource(bitmap, CreateUri(path, UriKind.RelativeOrAbsolute));
+            EndBitmapInit(bitmap);
+            FreezeResource(bitmap);
+            return bitmap;
+        }
+
+        public static BitmapImage GetImage(string key)
+        {
+            var images = ImagesForGet();
+            if (!ContainsImageForGet(images, key)) throw CreateImageException(ConcatImageMessage("Image not found: ", key));
+            return GetImageEntry(images, key);
+        }
+
+        public static void LoadAtlas(string key, string pngPath, string jsonPath)
+        {
+            var atlas = CreateAtlasData();
+            SetAtlasImage(atlas, LoadAtlasBitmap(pngPath));
+            SetAtlasFrames(atlas, LoadAtlasFrames(jsonPath));
+            SetAtlasAnimations(atlas, LoadAtlasAnimations(jsonPath));
+            StoreAtlas(AtlasesForLoad(), key, atlas);
+        }
+
+        /// <summary>
+        /// Null for an unknown key; the controls check for it and say so.
+        /// </summary>
+        public static AtlasData GetAtlas(string key)
+        {
+            var atlases = AtlasesForGet();
+            return ContainsAtlasForGet(atlases, key) ? GetAtlasEntry(atlases, key) : null;
+        }
+
+        /// <summary>
+        /// Takes the first family in the font file; a file with none throws.
+        /// </summary>
+        public static void LoadFont(string key, string path)
+        {
+            var fonts = FontFamiliesForLoad();
+            if (ContainsFontForLoad(fonts, key)) return;
+            var family = FirstFontFamily(GetFontFamiliesAt(path));
+            if (family == null) throw CreateFontLoadException(ConcatFontLoadMessage("Font not found: ", path));
+            StoreFontFamily(fonts, key, family);
+        }
+
+        public static FontFamily GetFont(string key)
+        {
+            var fonts = FontFamiliesForGet();
+            if (!ContainsFontForGet(fonts, key)) throw CreateFontException(ConcatFontMessage("Font not found: ", key));
+            return GetFontEntry(fonts, key);
+        }
+
+        /// <summary>
+        /// Records the atlas image path an atlas file names; the image itself is loaded by
+        /// LoadAtlas from the path its caller gives.
+        /// </summary>
+        public static void RegisterImageFromAtlas(string fileName, string path) => AtlasImagePaths[fileName] = path;
 
         /// <summary>
         /// Returns the live shared dictionary, not a copy, so whatever the caller adds or removes

@@ -83,6 +83,12 @@ namespace RenviRa.GaldaLin.Resources
         }
 
         public static Dictionary<string, CroppedBitmap> CreateCroppedCache() => new();
+        /// <summary>
+        /// The table only needs an (object) → void slot beside the factory; it does nothing.
+        /// </summary>
+        public static void UseSpacesInDayNamesRoundtripKind(object value)
+        {
+        }
 
         /// <summary>
         /// Mixes a cache factory with a second entry of a different signature, so each slot must be

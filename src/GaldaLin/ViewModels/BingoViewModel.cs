@@ -2,9 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Windows.Threading;
+using RenviRa.GaldaLin.Helpers;
 using RenviRa.GaldaLin.Models;
 
 namespace RenviRa.GaldaLin.ViewModels
@@ -53,9 +55,16 @@ namespace RenviRa.GaldaLin.ViewModels
         private BingoRoundStarted _pendingLastRound;
         private decimal _pendingWinAmount;
         private bool _pendingResult;
+        private int _timeLeft;
 
         public event Action<string> SessionEnded;
         public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// Raised when a round is applied: at once, or after the result animation that held it.
+        /// </summary>
+        public event Action<BingoRoundStarted> RoundStarted;
+
+        public BingoSignalRService SignalRService => _signalRService;
 
         public ObservableCollection<int> ChartBets => _chartBets;
         public ObservableCollection<int> DrawnNumbers => _drawnNumbers;
@@ -82,6 +91,10 @@ namespace RenviRa.GaldaLin.ViewModels
         /// </summary>
         public bool PlayedLastRound { get; private set; }
         public int[] InitialReelNumbers { get; private set; }
+        /// <summary>
+        /// Seconds left in the open round; raised on every tick and round.
+        /// </summary>
+        public int TimeLeft { get => _timeLeft; private set { _timeLeft = value; OnPropertyChanged(); } }
 
         /// <summary>
         /// This is the largest total stake allowed: the minimum bet times the per-chart limit. It
@@ -103,6 +116,12 @@ namespace RenviRa.GaldaLin.ViewModels
             _clearCommand = new RelayCommand(_ => ClearAllBets());
             _increaseBetCommand = new RelayCommand(_ => IncreaseBet());
             _decreaseBetCommand = new RelayCommand(_ => DecreaseBet());
+            _signalRService = new BingoSignalRService(Dispatcher.CurrentDispatcher);
+            for (int i = 0; i < BingoBoardLayouts.Count; i++) _chartBets.Add(0);
+            // Stakes left on the cards unsent are placed once this much of the round is left.
+            AutoBetMs = 1000;
+            // Before any result each reel shows a number of its column.
+            InitialReelNumbers = Enumerable.Range(0, 5).Select(c => c * 15 + 1 + Random.Shared.Next(15)).ToArray();
 
             // The 1 ms interval at Render priority only asks for a tick on every frame the
             // dispatcher can manage. How far the count has got is measured by the stopwatch, not
@@ -197,6 +216,22 @@ namespace RenviRa.GaldaLin.ViewModels
             // to zero, so the win appears to move into the balance. With a start of 100, a target
             // of 150 and a win of 50 at progress 0.75, the frame shows 137.5 and 12.5.
             ApplyCountUpFrame(_countUpFrom + (_countUpTo - _countUpFrom) * progress, _winCountUpFrom - _winCountUpFrom * progress);
+        }
+
+        private void ApplyCountUpFrame(decimal balance, decimal win)
+        {
+            Balance = balance;
+            WinAmount = win;
+        }
+
+        /// <summary>
+        /// 1 - (1 - t)^2: fast at first, slowing to the end; 0.5 gives 0.75.
+        /// </summary>
+        private static decimal EaseOutQuad(decimal t) => 1m - (1m - t) * (1m - t);
+
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }
