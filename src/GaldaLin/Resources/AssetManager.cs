@@ -32,11 +32,6 @@ namespace RenviRa.GaldaLin.Resources
         private static nint[] AtlasGetTable;
         private static nint[] InitializerTable;
         /// <summary>
-        /// Atlas image paths as the atlas files name them, keyed by file name.
-        /// </summary>
-        private static readonly Dictionary<string, string> AtlasImagePaths = [];
-
-        /// <summary>
         /// The skin the bingo screen draws with: a font size multiplier and the font's key.
         /// </summary>
         public sealed record Skin(double FontMultiplier, string FontKey)
@@ -127,10 +122,9 @@ namespace RenviRa.GaldaLin.Resources
         }
 
         /// <summary>
-        /// Records the atlas image path an atlas file names; the image itself is loaded by
-        /// LoadAtlas from the path its caller gives.
+        /// Loads the image an atlas file names, so GetImage finds it under its file name.
         /// </summary>
-        public static void RegisterImageFromAtlas(string fileName, string path) => AtlasImagePaths[fileName] = path;
+        public static void RegisterImageFromAtlas(string fileName, string path) => LoadImage(fileName, path);
 
         /// <summary>
         /// Returns the live shared dictionary, not a copy, so whatever the caller adds or removes
