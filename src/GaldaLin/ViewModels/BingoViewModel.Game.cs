@@ -54,7 +54,8 @@ namespace RenviRa.GaldaLin.ViewModels
             _signalRService.OnDisconnected += () => HandleConnectionLost(null);
             _signalRService.OnConnectionFailed += HandleConnectionLost;
 
-            if (await _signalRService.ConnectAsync(hubUrl, join.AccountId, login.Token, login.SessionId, clientType))
+            // A ReAuth handled before the connect returned has ended the session; its state and message stay.
+            if (await _signalRService.ConnectAsync(hubUrl, join.AccountId, login.Token, login.SessionId, clientType) && !_sessionEndedRaised)
             {
                 BingoFSM.Instance.SetConnectionState(BingoConnectionState.Connected);
                 MessageText = BingoMessages.None;
@@ -100,18 +101,25 @@ namespace RenviRa.GaldaLin.ViewModels
             ApplyRound(round);
         }
 
+        /// <summary>
+        /// The round sent again after a reconnect (same RoundId) keeps its bet and stakes.
+        /// </summary>
         private void ApplyRound(BingoRoundStarted round)
         {
+            bool sameRound = round.RoundId == BingoFSM.Instance.RoundId;
             BingoFSM.Instance.StartRound(round.RoundId, round.TimeLeft);
             MinBet = round.MinBet;
             MaxBetPerChart = round.MaxBet;
             LastBonusSlot = BonusSlot;
             BonusSlot = round.TargetIndex;
             TimeLeft = round.TimeLeft;
-            HasBetThisRound = false;
-            _betActivated = false;
-            for (int i = 0; i < ChartBets.Count; i++)
-                if (ChartBets[i] != 0) ChartBets[i] = 0;
+            if (!sameRound)
+            {
+                HasBetThisRound = false;
+                _betActivated = false;
+                for (int i = 0; i < ChartBets.Count; i++)
+                    if (ChartBets[i] != 0) ChartBets[i] = 0;
+            }
             MessageText = BingoMessages.None;
             RoundStarted?.Invoke(round);
         }
@@ -179,8 +187,12 @@ namespace RenviRa.GaldaLin.ViewModels
             MessageText = BingoMessages.BetAccepted;
         }
 
+        /// <summary>
+        /// A click on a card; while betting is closed the card takes no stake and the message stays.
+        /// </summary>
         public void BetOnChart(int chart)
         {
+            if (!BingoFSM.Instance.CanBet) return;
             if (SelectedCoin <= 0)
             {
                 MessageText = BingoMessages.SelectChip;
@@ -251,10 +263,6 @@ namespace RenviRa.GaldaLin.ViewModels
             DrawnNumbers.Clear();
             foreach (int n in result.RandomDrawNums ?? Enumerable.Empty<int>()) DrawnNumbers.Add(n);
 
-            LastRoundNumber = result.Number;
-            LastResults.Insert(0, new[] { result.Number, (int)result.SubTotalAmount });
-            while (LastResults.Count > 9) LastResults.RemoveAt(LastResults.Count - 1);
-
             // The real balance moves now; the shown one counts up once the reveal completes.
             if (result.Wins__ != null && result.Wins__.Count > 0) SetActualBalance(result.Wins__[0].NewBalance, true);
             PlayerResult = result;
@@ -268,6 +276,10 @@ namespace RenviRa.GaldaLin.ViewModels
             if (!_pendingResult) return;
             _pendingResult = false;
             WinAmount = _pendingWinAmount;
+            // The round goes onto the last results only now, with its win text and balance.
+            LastRoundNumber = PlayerResult.Number;
+            LastResults.Insert(0, new[] { PlayerResult.Number, (int)_pendingWinAmount });
+            while (LastResults.Count > 9) LastResults.RemoveAt(LastResults.Count - 1);
             if (PlayedLastRound) MessageText = WinAmount > 0 ? BingoMessages.Win : BingoMessages.Loss;
             StartBalanceCountUp();
             _resultAnimationTimer.Start();
