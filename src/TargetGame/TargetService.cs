@@ -93,8 +93,8 @@ namespace RenviRa.TargetGame
         }
 
         /// <summary>
-        /// Returns early only when already Connected; a hub that is Connecting or Reconnecting is
-        /// replaced by a new one, and the old instance is not stopped here.
+        /// Returns early only when already Connected; a hub that failed to start or is Connecting or
+        /// Reconnecting is disposed and replaced by a new one.
         /// </summary>
         public async Task ConnectAsync(string hubUrl, string playerId, long sessionId, string token)
         {
@@ -114,6 +114,8 @@ namespace RenviRa.TargetGame
 
                 var builder = new HubConnectionBuilder();
                 builder.WithUrl(url);
+                if (_hub != null)
+                    await _hub.DisposeAsync().ConfigureAwait(false);
                 _hub = builder.Build();
 
                 // Handlers must be registered before StartAsync so that messages sent right after

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using RenviRa.GaldaLin.Controls;
+using RenviRa.GaldaLin.Resources;
 namespace RenviRa.GaldaLin.Controls
 {
 	public class BingoTitleControl : SpriteAnimationControl
@@ -18,12 +20,19 @@ namespace RenviRa.GaldaLin.Controls
 		}
 
 		/// <summary>
-		/// Passes through to PlayAnimation with the same defaults of five loops and no reset at the
-		/// end.
+		/// Plays the atlas animation's frames once per loop without looping, five loops by default;
+		/// a reset ends on its first frame.
 		/// </summary>
 		public void Animate(string frame, int loopsTotal = 5, bool resetWhenEnds = false)
 		{
-			PlayAnimation(frame, loopsTotal, resetWhenEnds);
+			var atlas = AssetManager.GetAtlas(atlasKey);
+			if (atlas == null || !atlas.Animations.TryGetValue(frame, out var animation)) return;
+			var frames = new List<string>();
+			for (int loop = 0; loop < loopsTotal; loop++)
+				frames.AddRange(animation);
+			if (resetWhenEnds)
+				frames.Add(animation[0]);
+			Play(frames, loop: false);
 		}
 	}
 }

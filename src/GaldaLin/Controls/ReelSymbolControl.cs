@@ -47,6 +47,7 @@ namespace RenviRa.GaldaLin.Controls
 				string normalFrame = BingoReelConfig.GetGlowFrame(value);
 				this.normalFrame = normalFrame;
 				SetFrame(normalFrame);
+				blurred = false;
 				Stop();
 			}
 			get
@@ -58,9 +59,10 @@ namespace RenviRa.GaldaLin.Controls
 		private bool blurred;
 		public void SetBlur(string folder)
 		{
-			if(!BlurFrame.Equals(blurred))
+			bool blur = !string.IsNullOrEmpty(folder);
+			if(blur != blurred)
 			{
-				blurred = BlurFrame.Equals(blurred);
+				blurred = blur;
 				// A null or empty folder shows the stored normal frame instead. That frame stays
 				// null until IconCode has been set.
 				string text = string.IsNullOrEmpty(folder) ? normalFrame : folder;
@@ -70,14 +72,18 @@ namespace RenviRa.GaldaLin.Controls
 		}
 
 		/// <summary>
-		/// The animation name is shown as the current frame first, then played as a one-frame list.
+		/// The animation name is shown as the current frame first, then played once per loop without
+		/// looping; a reset ends on the normal frame.
 		/// </summary>
 		public void PlayAnimation(string animation, int loopsTotal = 5, bool resetWhenEnds = false, Action<string> checkFrameFunc = null)
 		{
 			SetFrame(animation);
 			List<string> frames = new List<string>();
-			frames.Add(animation);
-			Play(frames, loopsTotal, resetWhenEnds, checkFrameFunc);
+			for (int loop = 0; loop < loopsTotal; loop++)
+				frames.Add(animation);
+			if (resetWhenEnds)
+				frames.Add(normalFrame);
+			Play(frames, loop: false, onFrameChanged: checkFrameFunc);
 		}
 
 		private string BlurFrame => IconCode + "_blur";

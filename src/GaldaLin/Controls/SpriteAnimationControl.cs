@@ -11,7 +11,7 @@ namespace RenviRa.GaldaLin.Controls
 {
     public class SpriteAnimationControl : Image
     {
-        private readonly string atlasKey;
+        protected readonly string atlasKey;
         private readonly AtlasData atlas;
         private DispatcherTimer timer;
         private List<string> animationFrames;

@@ -73,7 +73,9 @@ namespace RenviRa.GaldaLin.Helpers
                 {
                     if (position >= sound.Samples.Length)
                     {
-                        if (!loop) break;
+                        // A clip played to its end counts as stopped, so PlayLoop can start it
+                        // again.
+                        if (!loop) { Stopped = true; break; }
                         position = 0;
                     }
 
