@@ -85,7 +85,5 @@ namespace RenviRa.GaldaLin.Controls
 				frames.Add(normalFrame);
 			Play(frames, loop: false, onFrameChanged: checkFrameFunc);
 		}
-
-		private string BlurFrame => IconCode + "_blur";
 	}
 }
