@@ -95,14 +95,14 @@ namespace RenviRa.GaldaLin
         public async Task<BingoLoginResponse> ValidateSessionAsync(
             string joinBingoEndpoint,
             string playerId,
-            string AccessToken,
-            long SessionId)
+            string accessToken,
+            long sessionId)
         {
             var request = new BingoLoginRequest
             {
                 PlayerId = playerId,
-                AccessToken = AccessToken,
-                SessionId = SessionId,
+                AccessToken = accessToken,
+                SessionId = sessionId,
                 Version = _versionNumber
             };
             

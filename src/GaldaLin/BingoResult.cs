@@ -60,7 +60,7 @@ namespace RenviRa.GaldaLin
 		/// <summary>
 		/// Per-card results, each with its own marked cells and wins.
 		/// </summary>
-		public List<ChartResult> Charts__
+		public List<ChartResult> Charts
 		{
 			get
 			{
@@ -68,7 +68,7 @@ namespace RenviRa.GaldaLin
 			}
 		}
 
-		public List<BingoWin> Wins__
+		public List<BingoWin> Wins
 		{
 			get
 			{

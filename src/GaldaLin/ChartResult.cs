@@ -36,7 +36,7 @@ namespace RenviRa.GaldaLin
 			}
 		}
 
-		public List<BingoWin> Wins_
+		public List<BingoWin> Wins
 		{
 			get
 			{

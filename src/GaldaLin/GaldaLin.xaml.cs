@@ -42,7 +42,7 @@ namespace RenviRa.GaldaLin
             InitializeComponent();
             _authService = new BingoAuthService(ApiKey, VersionNumber, ClientType);
             _viewModel = new BingoViewModel();
-            this.Loaded += FunWin_Loaded;
+            this.Loaded += GaldaLin_Loaded;
 
             // When the session ends, the window waits 3000 ms before closing so the player can see
             // the final state.
@@ -66,7 +66,7 @@ namespace RenviRa.GaldaLin
         // WINDOW EVENTS
         // =========================================================
 
-        private void FunWin_Loaded(object sender, RoutedEventArgs e)
+        private void GaldaLin_Loaded(object sender, RoutedEventArgs e)
         {
             // MenuForm must be assigned before the window loads. The credentials are read here,
             // not in the constructor, for that reason.
@@ -234,11 +234,11 @@ namespace RenviRa.GaldaLin
         /// <summary>
         /// Runs an asset loader and reports whether it succeeded.
         /// </summary>
-        public bool TryLoadAsset(string identifier, Action onComplete)
+        public bool TryLoadAsset(string identifier, Action load)
         {
             try
             {
-                onComplete();
+                load();
                 return true;
             }
             catch (Exception ex)

@@ -241,10 +241,10 @@ namespace RenviRa.TargetGame
             {
                 try
                 {
-                    var s = JsonConvert.DeserializeObject<TargetPlayerGameState>(payload.ToString());
-                    if (s == null)
+                    var state = JsonConvert.DeserializeObject<TargetPlayerGameState>(payload.ToString());
+                    if (state == null)
                         return;
-                    RaiseOnUiThread(() => OnWalletSynced?.Invoke(s));
+                    RaiseOnUiThread(() => OnWalletSynced?.Invoke(state));
                 }
                 catch (Exception ex)
                 {

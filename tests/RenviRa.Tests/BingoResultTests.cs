@@ -33,17 +33,17 @@ namespace RenviRa.Tests
             Assert.True(result.IsWiningNumber);
             Assert.Equal(0.5m, result.JackpotContribute);
             Assert.Null(result.Exception);
-            Assert.Equal(27000m, result.Wins__[0].NewBalance);
+            Assert.Equal(27000m, result.Wins[0].NewBalance);
 
-            var chart = Assert.Single(result.Charts__);
+            var chart = Assert.Single(result.Charts);
             Assert.Equal(1, chart.Number);
             Assert.Equal(5, chart.IsSelecteds.Count);
             Assert.True(chart.IsSelecteds[0][4]);
             Assert.True(chart.IsSelecteds[4][4]);
             Assert.False(chart.IsSelecteds[1][0]);
-            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, chart.Wins_[0].Win_List[0]);
-            Assert.Equal(1, chart.Wins_[0].Line_Count);
-            Assert.Equal(2000m, chart.Wins_[0].WinAmount);
+            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, chart.Wins[0].Win_List[0]);
+            Assert.Equal(1, chart.Wins[0].Line_Count);
+            Assert.Equal(2000m, chart.Wins[0].WinAmount);
         }
     }
 }

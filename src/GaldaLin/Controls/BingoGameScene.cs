@@ -238,7 +238,7 @@ namespace RenviRa.GaldaLin.Controls
             ClearResult();
             _revealInProgress = true;
             _revealNumbers = result.RandomDrawNums.ToArray();
-            _pendingWinCells = result.Charts__;
+            _pendingWinCells = result.Charts;
             BingoSoundService.PlaySpin();
             for (int start = 0; start < _revealNumbers.Length && generation == _resultGeneration; start += 5)
             {
@@ -259,7 +259,7 @@ namespace RenviRa.GaldaLin.Controls
             foreach (ChartResult chart in _pendingWinCells ?? [])
             {
                 decimal chartWin = 0;
-                foreach (BingoWin win in chart.Wins_ ?? [])
+                foreach (BingoWin win in chart.Wins ?? [])
                 {
                     chartWin += win.WinAmount;
                     foreach (int cell in (win.Win_List ?? []).SelectMany(line => line))

@@ -149,11 +149,11 @@ namespace RenviRa.GaldaLin.Controls
 
         private TextBlock CreateBetText(string value, double left)
         {
-            var (pttFontMulti, _) = AssetManager.DefaultSkin;
+            var (fontMultiplier, _) = AssetManager.DefaultSkin;
             var textBlock = new TextBlock
             {
                 Text = value,
-                FontSize = 3.5 * pttFontMulti,
+                FontSize = 3.5 * fontMultiplier,
             };
 
             SpriteAnimationControl.SetLeft(textBlock, left);

@@ -181,13 +181,12 @@ namespace RenviRa.GaldaLin.Controls
         public void SnapCenter()
         {
             int symbolIndex;
-            // This counter hides the stripIndex field. GetIndex still reads the field, so only the
-            // slot offset changes per pass.
-            for (int stripIndex = 0; stripIndex < reelSymbols.Count; stripIndex++)
+            // GetIndex reads the stripIndex field, so only the slot offset changes per pass.
+            for (int slot = 0; slot < reelSymbols.Count; slot++)
             {
-                SetTop(reelSymbols[stripIndex], stripIndex * SymbolHeight);
-                symbolIndex = GetIndex(stripIndex - StopSymbolIndex);
-                SetSymbolImage(reelSymbols[stripIndex], symbolIndex);
+                SetTop(reelSymbols[slot], slot * SymbolHeight);
+                symbolIndex = GetIndex(slot - StopSymbolIndex);
+                SetSymbolImage(reelSymbols[slot], symbolIndex);
             }
         }
     }

@@ -90,9 +90,9 @@ namespace RenviRa.GaldaLin.Controls
                 // index rather than the final loop value.
                 int index = reelIndex;
                 var symbols = BingoReelConfig.GetReelSymbols(reelIndex);
-                string currentKey = BingoReelConfig.GetRandomBlurFrame(reelIndex);
+                string blurFrame = BingoReelConfig.GetRandomBlurFrame(reelIndex);
 
-                var reel = new BingoReelControl("BingoReelsContainerControl", symbols, currentKey);
+                var reel = new BingoReelControl("BingoReelsContainerControl", symbols, blurFrame);
                 Canvas.SetLeft(reel, ReelXOffsets[reelIndex]);
                 Canvas.SetTop(reel, 0);
                 Panel.SetZIndex(reel, 0);

@@ -49,7 +49,7 @@ namespace RenviRa.GaldaLin.Controls
                             loop: false, onFrameChanged: frame => { if (frame == "nod_4" && currentState == "normal") SetState("normal"); });
             };
 
-            AddOptionsViewer();
+            AddNumberText();
         }
 
         public void SetState(string state)
@@ -70,7 +70,7 @@ namespace RenviRa.GaldaLin.Controls
             else
             {
                 // On a state change the sprite is rebuilt and Children cleared, so the number's text
-                // block from AddOptionsViewer is added back on top. The old sprite's loop is stopped
+                // block from AddNumberText is added back on top. The old sprite's loop is stopped
                 // first, or its timer would keep running unseen.
                 sprite?.Stop();
                 sprite = new SpriteAnimationControl($"m_char/{state}")
@@ -89,7 +89,7 @@ namespace RenviRa.GaldaLin.Controls
             currentState = state;
         }
 
-        public void AddOptionsViewer()
+        public void AddNumberText()
         {
             var textBlock = new TextBlock
             {

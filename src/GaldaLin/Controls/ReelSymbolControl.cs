@@ -65,8 +65,8 @@ namespace RenviRa.GaldaLin.Controls
 				blurred = blur;
 				// A null or empty folder shows the stored normal frame instead. That frame stays
 				// null until IconCode has been set.
-				string text = string.IsNullOrEmpty(folder) ? normalFrame : folder;
-				SetFrame(text);
+				string frame = string.IsNullOrEmpty(folder) ? normalFrame : folder;
+				SetFrame(frame);
 				Stop();
 			}
 		}

@@ -30,7 +30,7 @@ LayoutAccessors = new Delegate[]
 }
 public static int GetCount() => Count;
 public static int[,] GetAllLayouts() => Layouts;
-public static void RunHelpers() => InheritOnlyFormatter();
+public static void RunHelpers() => InitAccessors();
 public static void EnsureLayoutAccessors() => InitLayoutAccessors();
 /// <summary>
 /// Cells start at zero; negative rows or columns throw.
@@ -64,7 +64,7 @@ return layouts;
 /// <summary>
 /// Reached only through RunHelpers; builds the accessor tables.
 /// </summary>
-private static void InheritOnlyFormatter()
+private static void InitAccessors()
 {
 InitLayoutAccessors();
 InitHelperAccessors();

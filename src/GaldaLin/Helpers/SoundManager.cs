@@ -125,7 +125,7 @@ namespace RenviRa.GaldaLin.Helpers
             mixer = null;
         }
 
-        public static bool Load(string id, double initialVolume, bool loads, bool exclusive)
+        public static bool Load(string id, double initialVolume, bool loops, bool exclusive)
         {
             // Ids are compared case-insensitively. An id that is already loaded keeps its first
             // volume, loop and exclusive settings, and the call still returns true.
@@ -138,7 +138,7 @@ namespace RenviRa.GaldaLin.Helpers
             Clips[id] = new Clip
             {
                 Sound = sound,
-                Loops = loads,
+                Loops = loops,
                 Volume = initialVolume,
                 ExclusiveVoice = exclusive
             };
@@ -185,7 +185,7 @@ namespace RenviRa.GaldaLin.Helpers
             // This does not start a second instance while the tracked voice is still running.
             if (clip.ActiveVoice != null && !clip.ActiveVoice.Stopped) return;
 
-            // The voice loops only if the clip was loaded with the loads flag.
+            // The voice loops only if the clip was loaded with the loops flag.
             var voice = new Voice(clip.Sound, clip.Loops);
             clip.ActiveVoice = voice;
 

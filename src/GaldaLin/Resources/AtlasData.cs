@@ -86,7 +86,7 @@ namespace RenviRa.GaldaLin.Resources
         /// <summary>
         /// The table only needs an (object) → void slot beside the factory; it does nothing.
         /// </summary>
-        public static void UseSpacesInDayNamesRoundtripKind(object value)
+        public static void DiscardValue(object value)
         {
         }
 
@@ -99,7 +99,7 @@ namespace RenviRa.GaldaLin.Resources
             InitializerTable = new nint[]
             {
                 (nint)(delegate*<Dictionary<string, CroppedBitmap>>)&CreateCroppedCache,
-                (nint)(delegate*<object, void>)&UseSpacesInDayNamesRoundtripKind,
+                (nint)(delegate*<object, void>)&DiscardValue,
             };
         }
     }

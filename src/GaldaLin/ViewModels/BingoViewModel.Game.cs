@@ -264,7 +264,7 @@ namespace RenviRa.GaldaLin.ViewModels
             foreach (int n in result.RandomDrawNums ?? Enumerable.Empty<int>()) DrawnNumbers.Add(n);
 
             // The real balance moves now; the shown one counts up once the reveal completes.
-            if (result.Wins__ != null && result.Wins__.Count > 0) SetActualBalance(result.Wins__[0].NewBalance, true);
+            if (result.Wins != null && result.Wins.Count > 0) SetActualBalance(result.Wins[0].NewBalance, true);
             PlayerResult = result;
         }
 
