@@ -23,10 +23,10 @@ namespace RenviRa.GaldaLin
         private int SessionId;
         private string AuthToken;
         
-        // ✅ Asset path: C:/Evlavo/GaldaLin
+        // Asset path: C:/Evlavo/GaldaLin
         private const string AssetRoot = "C:/Evlavo/GaldaLin";
 
-        // ✅ URLs from GameConfig
+        // URLs from GameConfig
         private static readonly string BingoJoinUrl = GameConfig.BingoJoinUrl;
         private static readonly string HubUrl = GameConfig.BingoUrl;
         private const string VersionNumber = "A1.0.0.67";

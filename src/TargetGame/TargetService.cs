@@ -50,8 +50,7 @@ namespace RenviRa.TargetGame
                     };
 
                     var inputJsonString = JsonConvert.SerializeObject(body);
-                    EncryptionHelper encryptionHelper = EncryptionHelper.Instance;
-                    var encryptedString = encryptionHelper.Encrypt(inputJsonString);
+                    var encryptedString = EncryptionHelper.Instance.Encrypt(inputJsonString);
                     var content = new StringContent(encryptedString, Encoding.UTF8, "application/json");
 
                     Console.WriteLine("[Join] POST " + joinUrl + " body: " + await content.ReadAsStringAsync().ConfigureAwait(false));
@@ -103,12 +102,11 @@ namespace RenviRa.TargetGame
 
             try
             {
-                EncryptionHelper encryptionHelper = EncryptionHelper.Instance;
                 // Only playerId is encrypted; the encrypted text is escaped because it may hold
                 // characters such as '+', '/' or '=' that would otherwise change meaning in a
                 // query string. A null token is sent as an empty value.
                 var url = hubUrl.TrimEnd('/')
-                    + "?playerId=" + Uri.EscapeDataString(encryptionHelper.Encrypt(playerId))
+                    + "?playerId=" + Uri.EscapeDataString(EncryptionHelper.Instance.Encrypt(playerId))
                     + "&token=" + Uri.EscapeDataString(token ?? string.Empty)
                     + "&sessionId=" + sessionId.ToString();
 

@@ -142,8 +142,7 @@ namespace RenviRa.GaldaLin.Controls
 
         private void LayoutStrip()
         {
-            int index;
-            for (index = 0; index < reelSymbols.Count; index++)
+            for (int index = 0; index < reelSymbols.Count; index++)
             {
                 SetTop(reelSymbols[index], index * SymbolHeight);
                 SetSymbolImage(reelSymbols[index], GetIndex(index - StopSymbolIndex));
@@ -180,13 +179,11 @@ namespace RenviRa.GaldaLin.Controls
 
         public void SnapCenter()
         {
-            int symbolIndex;
             // GetIndex reads the stripIndex field, so only the slot offset changes per pass.
             for (int slot = 0; slot < reelSymbols.Count; slot++)
             {
                 SetTop(reelSymbols[slot], slot * SymbolHeight);
-                symbolIndex = GetIndex(slot - StopSymbolIndex);
-                SetSymbolImage(reelSymbols[slot], symbolIndex);
+                SetSymbolImage(reelSymbols[slot], GetIndex(slot - StopSymbolIndex));
             }
         }
     }

@@ -26,13 +26,10 @@ namespace RenviRa.GaldaLin.Controls
 
         private void InitializeComponent()
         {
-            Width = 70;
-            Height = 70;
+            Width = TileSize;
+            Height = TileSize;
 
-            sprite = new SpriteAnimationControl("m_char/normal")
-            {
-
-            };
+            sprite = new SpriteAnimationControl("m_char/normal");
             Children.Add(sprite);
             // Hook mouse over
             this.MouseEnter += (s, e) =>
@@ -73,10 +70,7 @@ namespace RenviRa.GaldaLin.Controls
                 // block from AddNumberText is added back on top. The old sprite's loop is stopped
                 // first, or its timer would keep running unseen.
                 sprite?.Stop();
-                sprite = new SpriteAnimationControl($"m_char/{state}")
-                {
-
-                };
+                sprite = new SpriteAnimationControl($"m_char/{state}");
                 sprite.Play(new List<string>
                 {
                     $"{state}/frame_0", $"{state}/frame_1", $"{state}/frame_2", $"{state}/frame_3"

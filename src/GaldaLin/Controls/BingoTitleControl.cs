@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RenviRa.GaldaLin.Controls;
 using RenviRa.GaldaLin.Resources;
 namespace RenviRa.GaldaLin.Controls
 {

@@ -34,8 +34,7 @@ namespace RenviRa.GaldaLin.Controls
         }
         private void CreateSelectionOverlay()
         {
-            
-            selectionOverlay = new SpriteAnimationControl($"galdalin/chip/glow");
+            selectionOverlay = new SpriteAnimationControl("galdalin/chip/glow");
             selectionOverlay.SetFrame("glow");
             selectionOverlay.Width = 200;
             selectionOverlay.Height = 200;

@@ -1,4 +1,3 @@
-using RenviRa.GaldaLin.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,9 +12,6 @@ namespace RenviRa.GaldaLin.Controls
         private ScaleTransform pulseTransform;
         private Transform previousTransform = null;
         private Point previousTransformOrigin;
-        static GameButtonBase()
-        {
-        }
 
         public GameButtonBase()
         {

@@ -1,4 +1,3 @@
-using RenviRa.GaldaLin.Controls;
 using RenviRa.GaldaLin.Managers;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,10 +11,6 @@ namespace RenviRa.GaldaLin.Controls
     /// </summary>
     public class GameControlBase : Grid
     {
-        static GameControlBase()
-        {
-        }
-
         public GameControlBase(GameScene gameScene)
         {
             // The scene calls OnWindowsInit on every control it knows once the window is up.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using RenviRa.GaldaLin.Helpers;
 
-using RenviRa.GaldaLin.Controls;
 namespace RenviRa.GaldaLin.Controls
 {
 	public class ReelSymbolControl : SpriteAnimationControl
@@ -44,8 +43,7 @@ namespace RenviRa.GaldaLin.Controls
 				iconCode = value;
 				// The glow frame for this code is kept as the normal frame, which SetBlur shows
 				// when given no folder.
-				string normalFrame = BingoReelConfig.GetGlowFrame(value);
-				this.normalFrame = normalFrame;
+				normalFrame = BingoReelConfig.GetGlowFrame(value);
 				SetFrame(normalFrame);
 				blurred = false;
 				Stop();

@@ -256,11 +256,9 @@ namespace RenviRa.GaldaLin.Helpers
                         list.Add(buffer[i]);
                 }
 
-                var samples = list.ToArray();
-
                 return new CachedSound
                 {
-                    Samples = samples,
+                    Samples = list.ToArray(),
                     WaveFormat = converter.WaveFormat,
                 };
             }

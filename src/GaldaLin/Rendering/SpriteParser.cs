@@ -150,7 +150,7 @@ namespace RenviRa.GaldaLin.Rendering
 
         /// <summary>
         /// sprite_atlas.json에서 SpriteRegion 사전 로드
-        /// JASON 파일 경로는 Assets/GaldaLin/Data/sprite_atlas.json
+        /// JSON 파일 경로는 Assets/GaldaLin/Data/sprite_atlas.json
         /// </summary>
         public static Dictionary<string, SpriteRegion> LoadSpriteAtlas()
         {
